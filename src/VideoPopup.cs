@@ -10,6 +10,62 @@ using UnityEngine;
 using UnityEngine.UI;
 using Co;
 
+/// <summary>
+/// Style descriptor tied to the VideoPopup class as a popup menu; its entries place and size the
+/// player.
+/// </summary>
+public class VideoPopupStyle : InfosEnum
+{
+	public override EnumerationType GetEnumType()
+	{
+		return EnumerationType.Style;
+	}
+
+	public override string GetRefClassName()
+	{
+		return "VideoPopup";
+	}
+
+	public override MenuType GetMenuType()
+	{
+		return MenuType.Popup;
+	}
+
+	public VideoPopupStyle(string name, InfosType type, string desc) : base(name, type, desc, Template.Jalrobex)
+	{
+	}
+
+	public static VideoPopupStyle Position = new VideoPopupStyle("Position", InfosType.Vector2, "Position du lecteur vidéo.");
+	public static VideoPopupStyle Size = new VideoPopupStyle("Size", InfosType.Vector2, "Taille du lecteur vidéo.");
+}
+
+/// <summary>
+/// Data descriptor for VideoPopup; its Video entry names the clip that MediaManager holds.
+/// </summary>
+public class VideoPopupData : InfosEnum
+{
+	public override EnumerationType GetEnumType()
+	{
+		return EnumerationType.Data;
+	}
+
+	public override string GetRefClassName()
+	{
+		return "VideoPopup";
+	}
+
+	public override MenuType GetMenuType()
+	{
+		return MenuType.Popup;
+	}
+
+	public VideoPopupData(string name, InfosType type, string desc) : base(name, type, desc, Template.Jalrobex)
+	{
+	}
+
+	public static VideoPopupData Video = new VideoPopupData("Video", InfosType.String, "Nom de la vidéo à jouer.");
+}
+
 public class VideoPopup : MonoBehaviour, IMenu<VideoPopupStyle, VideoPopupData>
 {
 	public RectTransform RectTr { get; set; }
