@@ -14,8 +14,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
 
-CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 WebcamPopup xWebcam = null;
 VideoPopup xVideo = null;
 if (args[0] == "webcam")
