@@ -256,8 +256,9 @@ public class WebcamPopup : MonoBehaviour, IMenu<WebcamPopupStyle, WebcamPopupDat
             }
         }
 
-        // This runs after every outcome. The request is freed, and a near-zero duration snaps the
-        // layout to the current mode with no visible animation.
+        // This runs after every outcome. The load ends, the request is freed, and a near-zero
+        // duration snaps the layout to the current mode with no visible animation.
+        mIsLoading = false;
         DisposeRequest();
         StartCoroutine(SwitchSize(0.00001f));
 

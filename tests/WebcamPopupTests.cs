@@ -47,13 +47,16 @@ public class WebcamPopupTests
 		Assert.Contains("Impossible de décoder l’image de la webcam : " + Server.Url + "broken.png", xErrors);
 		Assert.False(xText.PanoImg.enabled || xText.m_CanvasScreen.enabled);
 		Assert.True(xBroken.PanoImg.sprite == null);
+		xText.SetPano("Image", Server.Url + "picture.png");
+		Scene.Run(5, () => xText.PanoImg.enabled);
+		Assert.True(xText.PanoImg.enabled);
 	}
 
 	[Fact]
 	public void FailedDownloadsAreReported()
 	{
 		var xErrors = Server.Errors();
-		Scene.BuildWebcam("Absente", Server.Url + "missing.png");
+		var xMissing = Scene.BuildWebcam("Absente", Server.Url + "missing.png");
 		Scene.BuildWebcam("Fermée", "http://127.0.0.1:" + Server.FreePort() + "/picture.png");
 		Scene.Run(5, () => xErrors.Count == 2);
 		var xNotFound = xErrors.Find(x => x.Contains("HTTP : 404\n"));
@@ -61,6 +64,9 @@ public class WebcamPopupTests
 		Assert.Contains("Le serveur a renvoyé une réponse d'erreur.", xNotFound);
 		var xRefused = xErrors.Find(x => x.Contains("HTTP : 0\n"));
 		Assert.Contains("Échec de la communication avec le serveur.", xRefused);
+		xMissing.SetPano("Image", Server.Url + "picture.png");
+		Scene.Run(5, () => xMissing.PanoImg.enabled);
+		Assert.True(xMissing.PanoImg.enabled);
 	}
 
 	[Fact]
