@@ -158,21 +158,21 @@ public class WebcamPopup : MonoBehaviour, IMenu<WebcamPopupStyle, WebcamPopupDat
         if (m_MediaPlayer == null)
             return;
 
-        uint px = 0;
-        uint py = 0;
+        uint height = 0;
+        uint width = 0;
 
-        m_MediaPlayer.Size(0, ref py, ref px);
+        m_MediaPlayer.Size(0, ref width, ref height);
         // The textures are rebuilt whenever the reported size differs from the last accepted one.
         // While the player reports a zero size, ResizeOutputTextures does nothing and no frame is
         // copied.
-        if (_vlcTexture == null || _vlcRequestedWidth != py || _vlcRequestedHeight != px)
+        if (_vlcTexture == null || _vlcRequestedWidth != width || _vlcRequestedHeight != height)
         {
-            ResizeOutputTextures(py, px);
+            ResizeOutputTextures(width, height);
         }
 
         if (_vlcTexture != null)
         {
-            var texPtr = m_MediaPlayer.GetTexture(py, px, out var updated);
+            var texPtr = m_MediaPlayer.GetTexture(width, height, out var updated);
             // Only a new frame with a valid pointer is copied, so nothing is blitted again when
             // the player has no new frame.
             if (updated && texPtr != System.IntPtr.Zero)
@@ -180,10 +180,10 @@ public class WebcamPopup : MonoBehaviour, IMenu<WebcamPopupStyle, WebcamPopupDat
                 _vlcTexture.UpdateExternalTexture(texPtr);
 
                 // flip the texture as it's coming out upside down
-                var mat = new Vector2(m_FlipTextureX ? -1 : 1, m_FlipTextureY ? -1 : 1);
+                var scale = new Vector2(m_FlipTextureX ? -1 : 1, m_FlipTextureY ? -1 : 1);
                 // A scale of -1 on an axis mirrors it with a zero offset; the defaults give (1,
                 // -1), a vertical flip only.
-                Graphics.Blit(_vlcTexture, m_Texture, mat, Vector2.zero);
+                Graphics.Blit(_vlcTexture, m_Texture, scale, Vector2.zero);
             }
         }
     }
